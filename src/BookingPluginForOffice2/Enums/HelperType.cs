@@ -11,6 +11,10 @@ namespace BookingPluginForOffice2.Enums
         Excel = 10,
         OutlookDesktopEmail = 11,
         OutlookDesktopAgendaEvent = 12,
+        OutlookDesktopTask = 13,
+        OutlookDesktopNote = 14,
+        OutlookDesktopCommunication = 15,
+        OutlookDesktopContact = 16,
         OutlookDesktopInboxEmail = 17,
         PowerPoint = 20
     }

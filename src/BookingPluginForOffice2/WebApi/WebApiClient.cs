@@ -157,7 +157,11 @@ namespace BookingPluginForOffice2.WebApi
                    await _retryPolicy.ExecuteAsync(send, cancellationToken).ConfigureAwait(false))
             {
                 if (!response.IsSuccessStatusCode)
-                    return new WebApiResponse(isSuccess: false, message: DescribeFailure(response));
+                {
+                    var failure = new WebApiResponse(isSuccess: false, failureMessage: DescribeFailure(response));
+                    await FillFailureAsync(failure, response).ConfigureAwait(false);
+                    return failure;
+                }
 
                 return await response.Content.ReadAsAsync<WebApiResponse>(cancellationToken)
                     .ConfigureAwait(false);
@@ -171,11 +175,28 @@ namespace BookingPluginForOffice2.WebApi
                    await _retryPolicy.ExecuteAsync(send, cancellationToken).ConfigureAwait(false))
             {
                 if (!response.IsSuccessStatusCode)
-                    return new WebApiResponse<T>(isSuccess: false, message: DescribeFailure(response));
+                {
+                    var failure = new WebApiResponse<T>(isSuccess: false, failureMessage: DescribeFailure(response));
+                    await FillFailureAsync(failure, response).ConfigureAwait(false);
+                    return failure;
+                }
 
                 return await response.Content.ReadAsAsync<WebApiResponse<T>>(cancellationToken)
                     .ConfigureAwait(false);
             }
+        }
+
+        /// <summary>
+        /// Copies the status, reason, transient flag and body text of a failure response.
+        /// </summary>
+        private static async Task FillFailureAsync<T>(WebApiResponse<T> failure, HttpResponseMessage response)
+        {
+            failure.StatusCode = response.StatusCode;
+            failure.ReasonPhrase = response.ReasonPhrase;
+            failure.IsTransient = IsTransient(response);
+            failure.Content = response.Content == null
+                ? null
+                : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
         }
 
         private string BuildUrl(string url, object[] args = null)

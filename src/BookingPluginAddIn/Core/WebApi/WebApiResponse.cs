@@ -1,3 +1,5 @@
+using System.Net;
+
 namespace BookingPluginAddIn.Core.WebApi
 {
     public class WebApiResponse<T>
@@ -7,6 +9,23 @@ namespace BookingPluginAddIn.Core.WebApi
         public string Message { get; set; }
 
         public T Result { get; set; }
+
+        /// <summary>
+        /// The HTTP status of a failure response.
+        /// </summary>
+        public HttpStatusCode StatusCode { get; set; }
+
+        public string ReasonPhrase { get; set; }
+
+        /// <summary>
+        /// True when the failure status is one that a retry may cure.
+        /// </summary>
+        public bool IsTransient { get; set; }
+
+        /// <summary>
+        /// The body of a failure response, as text.
+        /// </summary>
+        public string Content { get; set; }
 
         /// <summary>
         /// Creates the success instance.

@@ -249,4 +249,74 @@ namespace Microsoft.Office.Interop.Outlook
         [MethodImpl(MethodImplOptions.InternalCall), DispId(97)]
         void Sort([In, MarshalAs(UnmanagedType.BStr)] string Property, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Descending);
     }
+
+    [ComImport, Guid("00063001-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Application : _Application
+    {
+    }
+
+    [ComImport, Guid("00063002-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface NameSpace
+    {
+    }
+
+    [ComImport, Guid("00063005-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Inspector
+    {
+    }
+
+    [ComImport, Guid("00063008-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Inspectors
+    {
+    }
+
+    [ComImport, Guid("00063041-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Items : _Items
+    {
+    }
+
+    [ComImport, Guid("00063034-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface MailItem
+    {
+        string ConversationID{[MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.BStr)]get;}
+
+        [DispId(61470)]
+        string EntryID{[MethodImpl(MethodImplOptions.InternalCall), DispId(61470)][return: MarshalAs(UnmanagedType.BStr)]get;}
+    }
+
+    [ComImport, Guid("0006302D-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface PropertyAccessor
+    {
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Struct)]
+        object GetProperty([In, MarshalAs(UnmanagedType.BStr)] string SchemaName);
+    }
+
+    /// <summary>
+    /// Recipient.Type holds these values as an int.
+    /// </summary>
+    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlMailRecipientType")]
+    public enum OlMailRecipientType
+    {
+        olOriginator = 0,
+        olTo = 1,
+        olCC = 2,
+        olBCC = 3
+    }
+
+    /// <summary>
+    /// IEnumerable lets the collection be used with foreach.
+    /// </summary>
+    [ComImport, Guid("000630E4-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Categories : IEnumerable
+    {
+    }
+
+    [ComImport, Guid("000630E3-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface Category
+    {
+        string CategoryID{[MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.BStr)]get;}
+
+        string Name{[MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.BStr)]get;}
+    }
 }
