@@ -187,11 +187,9 @@ namespace BookingPluginForOffice2.Infrastructure
         /// </summary>
         public void DrainAndStop(TimeSpan timeout)
         {
-            CancellationTokenSource localCts;
             Task localWorker;
             lock (lockObj)
             {
-                localCts = cts;
                 localWorker = workerTask;
             }
 
@@ -206,18 +204,6 @@ namespace BookingPluginForOffice2.Infrastructure
             catch
             {
                 // ignore exceptions during drain
-            }
-            finally
-            {
-                lock (lockObj)
-                {
-                    // The fields are cleared only if they still hold the snapshot taken above.
-                    if (cts == localCts)
-                    {
-                        cts = null;
-                        workerTask = null;
-                    }
-                }
             }
         }
 

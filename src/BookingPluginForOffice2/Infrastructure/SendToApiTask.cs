@@ -56,6 +56,14 @@ namespace BookingPluginForOffice2.Infrastructure
         {
             StartTime = startTime;
             Task = task;
+            // Reports the outcome once the task that TaskQueue starts has finished.
+            task.ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    FireFailureEvent(t.Exception.GetBaseException().Message);
+                else
+                    PostAsyncResult(t.Result);
+            });
         }
 
         private void PostAsyncResult(HttpResponseMessage response)

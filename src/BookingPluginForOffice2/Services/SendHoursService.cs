@@ -39,7 +39,7 @@ namespace BookingPluginForOffice2.Services
             _userSettingsService = userSettingsService;
             _logMessageAction = logMessageAction;
             _sendingHistory = new ConcurrentQueue<PostModel>();
-            _outbox = new Outbox();
+            _outbox = new Outbox { Logger = (message, ex) => Logger.Info(message, ex) };
         }
 
         public void SendWorkingTime(

@@ -43,6 +43,10 @@ namespace BookingPluginForOffice2.WebApi
 
                     if (IsTransient(result.StatusCode))
                     {
+                        // The third transient answer ends the retries and goes to the caller.
+                        if (ShouldRethrowHttpException(i))
+                            return result;
+
                         if (result.Headers.RetryAfter != null)
                         {
                             // An absolute Retry-After date becomes a delay relative to now; a date
