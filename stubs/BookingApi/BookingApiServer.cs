@@ -45,6 +45,7 @@ namespace BookingApi
         private HttpListener _listener;
         private int _busyAnswers;
         private int _retryAfterSeconds;
+        private string _note;
 
         public BookingApiServer(Action<string> log = null)
         {
@@ -150,6 +151,7 @@ namespace BookingApi
 
             lock (_gate)
             {
+                _note = "";
                 string account = SignIn(request);
                 if (_busyAnswers > 0)
                 {
@@ -168,7 +170,7 @@ namespace BookingApi
                     status = Route(request.HttpMethod, path, request.QueryString["id"], body, account, out answer, ref contentType);
                 }
 
-                _log?.Invoke($"{request.HttpMethod} {request.Url.PathAndQuery} -> {status} {account ?? "(not signed in)"}");
+                _log?.Invoke($"{request.HttpMethod} {request.Url.PathAndQuery} -> {status} {account ?? "(not signed in)"}{_note}");
             }
 
             TryAnswer(context.Response, status, contentType, answer);
@@ -196,6 +198,7 @@ namespace BookingApi
                     return 403;
                 }
 
+                _note = $": booking {externalId}, {posted["Amount"]} h on {posted["Date"]}";
                 _bookings.Remove(existing);
                 _bookings.Add(new Booking
                 {
@@ -223,6 +226,7 @@ namespace BookingApi
                 var keep = new HashSet<string>(sync["IdsToKeep"]?.Values<string>() ?? Enumerable.Empty<string>());
                 int removed = _bookings.RemoveAll(b => b.Owner == account && b.Date >= from && b.Date <= to &&
                                                        !keep.Contains(b.ExternalId));
+                _note = $": {removed} removed";
                 answer = Success(removed);
                 return 200;
             }
