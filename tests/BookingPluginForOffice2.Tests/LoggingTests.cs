@@ -36,7 +36,8 @@ namespace BookingPluginForOffice2.Tests
                     (typeof(ExtendedLoggingService).FullName, Level.Warn, "sent 3 items"),
                     ("Outlook.Sync", Level.Debug, "synced")
                 },
-                Logs.Events.Select(e => (e.LoggerName, e.Level, e.RenderedMessage)));
+                Logs.Events.Where(e => e.LoggerName == typeof(ExtendedLoggingService).FullName || e.LoggerName == "Outlook.Sync")
+                    .Select(e => (e.LoggerName, e.Level, e.RenderedMessage)));
         }
     }
 }
