@@ -261,7 +261,7 @@ namespace BookingApi
             string credentials;
             try
             {
-                credentials = Encoding.ASCII.GetString(Convert.FromBase64String(authorization.Substring(6).Trim()));
+                credentials = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6).Trim()));
             }
             catch (FormatException)
             {

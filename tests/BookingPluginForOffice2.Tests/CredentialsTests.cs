@@ -16,6 +16,8 @@ namespace BookingPluginForOffice2.Tests
         {
             Assert.True(AreValid("alice", "secret"));
             Assert.False(AreValid("alice", "wrong"));
+            Service.Server.AddAccount("jürgen", "grüße");
+            Assert.True(AreValid("jürgen", "grüße"));
         }
 
         [Fact]

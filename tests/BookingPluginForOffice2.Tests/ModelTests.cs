@@ -52,6 +52,7 @@ namespace BookingPluginForOffice2.Tests
             Assert.Equal(TimeSpan.Zero, email.TimeToGoIdle);
 
             email.Update(activatedAt: now.AddSeconds(-10));
+            email.OnPeriodicUpdateIdle();
             email.LastModificationTime = now;
             email.CloseSession();
 

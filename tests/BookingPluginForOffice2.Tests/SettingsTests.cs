@@ -70,17 +70,22 @@ namespace BookingPluginForOffice2.Tests
 
         /// <summary>
         /// The probe runs once a process: this is the only test that reads settings without the
-        /// IsAddInEnabled value.
+        /// IsAddInEnabled value. Here the dialog's read starts it, and the user clicks OK after it
+        /// has stored True.
         /// </summary>
         [Fact]
         public void MissingIsAddInEnabledStartsTheProbeWhichStoresTrueWhenTheServiceAccepts()
         {
             Settings.Configure("bob", "pw");
             Registries.Delete(RegKeyConstants.IsAddInEnabled);
+            var service = new UserSettingsService(PluginType.Word, null, new CredentialsValidator(null));
 
-            Assert.False(new UserSettingsService(PluginType.Word, null, null).GetCurrentUserSettings().IsAddInEnabled);
+            UserSettings saved = Dialog.Drive(() => Dialog.Configure(service),
+                form => "True".Equals(Registries.Read(RegKeyConstants.IsAddInEnabled)),
+                Dialog.ClickOk);
 
-            Assert.True(Wait.Until(() => "True".Equals(Registries.Read(RegKeyConstants.IsAddInEnabled))));
+            Assert.False(saved.IsAddInEnabled);
+            Assert.True(service.GetCurrentUserSettings().IsAddInEnabled);
             Assert.Contains(Service.Server.Statuses, s => s.Owner == "bob" && s.Client == "msoffice" && s.IsActive);
         }
     }

@@ -100,9 +100,9 @@ namespace BookingPluginForOffice2.Models {
         }
 
         /// <summary>
-        /// Activation closes any idle period at the activation time and opens a session if none is
-        /// running. Deactivation only clears focus and keeps the session open, so time keeps
-        /// counting until idle.
+        /// Activation counts as activity: it closes any idle period at the activation time and
+        /// opens a session if none is running. Deactivation only clears focus and keeps the session
+        /// open, so time keeps counting until idle.
         /// </summary>
         public void Update(DateTime? activatedAt = null, DateTime? deactivatedAt = null) {
             if (activatedAt != null) {
@@ -113,6 +113,7 @@ namespace BookingPluginForOffice2.Models {
                 if (_idleStartTime != null) {
                     _totalIdleTime += (DateTime)activatedAt - (DateTime)_idleStartTime;
                     _idleStartTime = null;
+                    _lastModificationTime = (DateTime)activatedAt;
                 }
                 if (_currentSessionStart == null) {
                     _currentSessionStart = activatedAt;

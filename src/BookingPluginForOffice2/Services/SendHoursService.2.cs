@@ -197,20 +197,6 @@ namespace BookingPluginForOffice2.Services
                     return;
                 }
 
-                // Only items that passed the duplicate check are recorded, so the history holds
-                // what was queued for sending even when the settings check below then stops the
-                // send.
-                _sendingHistory.Enqueue(postModel);
-
-                // The history is capped at 60 entries: once it grows past 60, the oldest entry is
-                // dropped. An item pushed out this way is no longer seen as a duplicate and can be
-                // sent again.
-                if (_sendingHistory.Count > 60)
-                {
-                    PostModel dummy;
-                    _sendingHistory.TryDequeue(out dummy);
-                }
-
                 // PluginType is set on the shared settings service before the settings are read,
                 // so the settings for this helper type are returned. GetPluginTypeByHelperType
                 // throws for an unmapped helper type, and the catch below turns that into
@@ -222,6 +208,20 @@ namespace BookingPluginForOffice2.Services
                     Logger?.Info($"Date: {DateTime.Now}. Can't send working time: {((userSettings != null) ? "IsAddInEnabled setting inactive." : "settings not set")}");
                     return;
                 }
+
+                // Only items that passed the duplicate check and the settings check are recorded,
+                // so the history holds what was queued for sending.
+                _sendingHistory.Enqueue(postModel);
+
+                // The history is capped at 60 entries: once it grows past 60, the oldest entry is
+                // dropped. An item pushed out this way is no longer seen as a duplicate and can be
+                // sent again.
+                if (_sendingHistory.Count > 60)
+                {
+                    PostModel dummy;
+                    _sendingHistory.TryDequeue(out dummy);
+                }
+
                 var webApiClient = CreateClient(userSettings);
 
                 // We use stopwatch so that we can measure how long it takes to send it to the API
@@ -284,8 +284,8 @@ namespace BookingPluginForOffice2.Services
             try
             {
 
-                // idsToKeep must not be null: ToArray would throw, and the empty catch below would
-                // hide the error. Dates are marked Local to match how SendWorkingTimeAsync marks
+                // idsToKeep must not be null: ToArray would throw, and the catch below would only
+                // log the error. Dates are marked Local to match how SendWorkingTimeAsync marks
                 // its dates.
                 var serviceModel = new SyncDeleteHelperModel()
                 {
@@ -308,8 +308,9 @@ namespace BookingPluginForOffice2.Services
                 _taskQueue.AddTask(sendingTask);
 
             }
-            catch
+            catch (Exception ex)
             {
+                TryAddLogMessage("SendDeleteSyncAsync error: " + ex.Message);
             }
         }
 
@@ -345,16 +346,16 @@ namespace BookingPluginForOffice2.Services
             }
             try
             {
-                // This client is never disposed.
-                var webApiClient = new WebApiClient(apiUrl, login, password, isProxyNeeded, isTimeoutEnabled, timeoutValue) { WebApiControllerUrl = "api/" };
-               
-                TryAddLogMessage("Checking credentials for: " + login + " api: " + apiUrl + webApiClient.WebApiControllerUrl + "users/GetUserInfo");
-                var response = webApiClient.Get<UserInfoModel>("users/GetUserInfo");
-                TryAddLogMessage("Result: " + response.IsSuccess + " message: " + response.Message);
-                
-                if (response.IsSuccess)
+                using (var webApiClient = new WebApiClient(apiUrl, login, password, isProxyNeeded, isTimeoutEnabled, timeoutValue) { WebApiControllerUrl = "api/" })
                 {
-                    return true;
+                    TryAddLogMessage("Checking credentials for: " + login + " api: " + apiUrl + webApiClient.WebApiControllerUrl + "users/GetUserInfo");
+                    var response = webApiClient.Get<UserInfoModel>("users/GetUserInfo");
+                    TryAddLogMessage("Result: " + response.IsSuccess + " message: " + response.Message);
+
+                    if (response.IsSuccess)
+                    {
+                        return true;
+                    }
                 }
             }
             catch (Exception e)

@@ -76,17 +76,16 @@ namespace BookingPluginForOffice2.Services
 
                 var postModel = BuildPostModel(helperType, date, amount, info1, info2, info3, info4, externalId, sessionId, recurrencePattern, recurrenceState, emailRecipientList, sensitivity, isOnlineMeeting, responseStatus);
 
-                // An item is remembered before settings are checked and before any send. A later
-                // identical call is then skipped even if this one is never sent or fails.
+                // An item is remembered only once it is queued, so a call stopped by the settings
+                // below does not make a later identical call a repeat. One whose send fails is
+                // still remembered.
                 if (IsHelperSent(postModel))
                 {
                     return;
                 }
 
-                RememberInSendingHistory(postModel);
-
                 // GetPluginTypeByHelperType throws for task, note, communication and contact
-                // types. That lands in the catch below, after the item was already remembered.
+                // types. That lands in the catch below, before the item is remembered.
                 _userSettingsService.PluginType = GetPluginTypeByHelperType(helperType);
                 var settings = _userSettingsService.GetCurrentUserSettings();
                 if (settings == null)
@@ -99,6 +98,8 @@ namespace BookingPluginForOffice2.Services
                     Logger.InfoFormat("Date: {0}. Can't send working time: IsAddInEnabled setting inactive.", DateTime.Now);
                     return;
                 }
+
+                RememberInSendingHistory(postModel);
 
                 // The settings are captured now, so every retry uses them even if they change
                 // later.

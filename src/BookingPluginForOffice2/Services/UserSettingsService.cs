@@ -183,7 +183,10 @@ namespace BookingPluginForOffice2.Services
             // Cancelling returns null and writes nothing. Callers must treat null as "not saved",
             // not as empty settings.
             if (settingsForm.ShowDialog() != DialogResult.OK)
-                return null;      
+            {
+                settingsForm.Dispose();
+                return null;
+            }
 
             
             userSettings.Login = settingsForm.UserLogin;
@@ -219,9 +222,10 @@ namespace BookingPluginForOffice2.Services
                     userSettings.IsAppointmentStartupSyncEnabled = settingsForm.IsAllStartupSyncEnabledCheckBox.Value;
                 }
             }
+            settingsForm.Dispose();
 
-            // Fields the dialog does not edit are written back exactly as they were read, so
-            // saving keeps them.
+            // Fields the dialog does not edit are written back exactly as they were read (the
+            // add-in flag as it is stored now), so saving keeps them.
             StoreUserSettingsToRegistry(userSettings);
 
             // Runs only after the registry write completed. An exception while storing propagates
@@ -267,10 +271,10 @@ namespace BookingPluginForOffice2.Services
 
                 regKey.SetValue(RegKeyConstants.IsSendEmails, userSettings.IsSendEmails);
 
-                // Writes the flag as it was read. That is false when the value was missing at read
-                // time. Once written, later reads find a value and no longer start the activation
-                // probe.
-                regKey.SetValue(RegKeyConstants.IsAddInEnabled, userSettings.IsAddInEnabled);
+                // A flag stored since the read (by the activation probe or SaveIsAddInEnabled) is
+                // kept; else the flag is written as it was read, which is false when the value was
+                // missing. Once written, later reads find a value and no longer start the probe.
+                regKey.SetValue(RegKeyConstants.IsAddInEnabled, regKey.GetValue(RegKeyConstants.IsAddInEnabled) ?? userSettings.IsAddInEnabled);
 
                 regKey.SetValue(RegKeyConstants.IsAllAccountsSyncEnabled, userSettings.IsAllAccountsSyncEnabled);
 

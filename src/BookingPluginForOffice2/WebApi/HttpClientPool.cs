@@ -45,7 +45,7 @@ namespace BookingPluginForOffice2.WebApi
         {
             // The encoded form is both the Basic header value and part of the pool key; for
             // example, "user:pw" becomes "dXNlcjpwdw==".
-            string credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(auth ?? string.Empty));
+            string credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(auth ?? string.Empty));
             // -1 marks "no timeout set". Create applies only positive values, so a disabled or
             // non-positive timeout keeps HttpClient's default.
             int timeoutSeconds = isTimeoutEnabled ? timeoutValue : -1;

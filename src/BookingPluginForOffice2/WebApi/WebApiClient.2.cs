@@ -113,9 +113,7 @@ namespace BookingPluginForOffice2.WebApi
                 webApiClient.Timeout = TimeSpan.FromSeconds(timeoutValue);
             }
 
-            // ASCII turns non-ASCII characters into '?', so such credentials reach the server
-            // altered.
-            var basic = Encoding.ASCII.GetBytes(auth);
+            var basic = Encoding.UTF8.GetBytes(auth);
             var authParameter = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(basic));
             webApiClient.DefaultRequestHeaders.Authorization = authParameter;
 
