@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -105,7 +104,7 @@ namespace BookingPluginForOffice2.Services
                 // later.
                 var outboxItem = new OutboxItem(
                     description: $"POST helpers/ {postModel.HelperType} {postModel.ExternalId}",
-                    sendFunc: (ct) => ExecutePostAsync($"helpers/", postModel, settings, ct),
+                    sendFunc: (ct) => ExecutePostAsync("helpers/", postModel, settings, ct),
                     onSuccess: onSuccessAction,
                     onFailure: onFailureAction
                 );
@@ -113,7 +112,7 @@ namespace BookingPluginForOffice2.Services
             }
             catch (Exception ex)
             {
-                Logger.Error($"SendWorkingTime failed", ex);
+                Logger.Error("SendWorkingTime failed", ex);
                 TryAddLogMessage($"SendWorkingTime error: {ex.Message}");
             }
         }
@@ -139,9 +138,9 @@ namespace BookingPluginForOffice2.Services
                 );
                 _outbox.Enqueue(outboxItem);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                Logger.Error($"DeleteWorkingTime failed", ex);
+                Logger.Error("DeleteWorkingTime failed", ex);
                 TryAddLogMessage($"DeleteWorkingTime error: {ex.Message}");
             }
         }
@@ -168,15 +167,15 @@ namespace BookingPluginForOffice2.Services
                 // There are no callbacks, so the outcome is never reported back to the caller.
                 var outboxItem = new OutboxItem(
                     description: $"POST HelpersSync/ {model.DeleteFrom:d} - {model.DeleteTo:d}",
-                    sendFunc: (ct) => ExecutePostAsync($"HelpersSync/", model, settings, ct),
+                    sendFunc: (ct) => ExecutePostAsync("HelpersSync/", model, settings, ct),
                     onSuccess: null,
                     onFailure: null
                 );
                 _outbox.Enqueue(outboxItem);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                Logger.Error($"SendDeleteSync failed", ex);
+                Logger.Error("SendDeleteSync failed", ex);
             }
         }
 
@@ -199,7 +198,7 @@ namespace BookingPluginForOffice2.Services
             }
             catch (Exception ex)
             {
-                Logger.Error($"UpdateAddinStatus failed", ex);
+                Logger.Error("UpdateAddinStatus failed", ex);
                 TryAddLogMessage("UpdateAddinStatus ex: " + ex);
             }
             return false;
@@ -527,7 +526,7 @@ namespace BookingPluginForOffice2.Services
             // Agenda events use their own duplicate strategy and every other type uses the base
             // one; a new strategy object is made per check.
             ISendingHistoryStrategy strategy = postModel.HelperType == HelperType.OutlookDesktopAgendaEvent
-                ? (ISendingHistoryStrategy)new OutlookDesktopAgendaEventSendingHistoryStrategy()
+                ? new OutlookDesktopAgendaEventSendingHistoryStrategy()
                 : new BaseSendingHistoryStrategy();
 
             return strategy.IsSent(_sendingHistory, postModel);
@@ -540,7 +539,7 @@ namespace BookingPluginForOffice2.Services
             // concurrent adds.
             if (_sendingHistory.Count > SendingHistoryCapacity)
             {
-                _sendingHistory.TryDequeue(out PostModel pm);
+                _sendingHistory.TryDequeue(out _);
             }
         }
 
