@@ -8,29 +8,24 @@ namespace BookingPluginForOffice2.Helpers
     {
         public static string DefaultSalt = "defaultSalt";
 
-        public static String ComputeHash(string textToCompute = "", string salt = "default" )
+        public static string ComputeHash(string textToCompute = "", string salt = "default" )
         {
             if (string.IsNullOrEmpty(textToCompute))
-                return null;;
+                return null;
 
-            string text = textToCompute.ToString();
+            byte[] saltBytes = Encoding.UTF8.GetBytes(salt);
+            byte[] plainTextBytes = Encoding.UTF8.GetBytes(textToCompute);
+            var saltedTextBytes = new byte[plainTextBytes.Length + saltBytes.Length];
+            plainTextBytes.CopyTo(saltedTextBytes, 0);
+            saltBytes.CopyTo(saltedTextBytes, plainTextBytes.Length);
 
-            var encoding = new UTF8Encoding();
-            byte[] saltedPasswordBytes = encoding.GetBytes(salt);
-            byte[] plainTextBytes = Encoding.UTF8.GetBytes(text);
-            var arrayTexts = new byte[plainTextBytes.Length + saltedPasswordBytes.Length];
-            plainTextBytes.CopyTo(arrayTexts, 0);
-            saltedPasswordBytes.CopyTo(arrayTexts, plainTextBytes.Length);
-
-            var x = new SHA512Managed();
-            byte[] hash = x.ComputeHash(arrayTexts);
-            var hashWithSalt = new byte[hash.Length + saltedPasswordBytes.Length];
+            var sha512 = new SHA512Managed();
+            byte[] hash = sha512.ComputeHash(saltedTextBytes);
+            var hashWithSalt = new byte[hash.Length + saltBytes.Length];
             hash.CopyTo(hashWithSalt, 0);
-            saltedPasswordBytes.CopyTo(hashWithSalt, hash.Length);
+            saltBytes.CopyTo(hashWithSalt, hash.Length);
 
-            var hashedText = Convert.ToBase64String(hashWithSalt);
-
-            return hashedText;
+            return Convert.ToBase64String(hashWithSalt);
         }
     }
 }

@@ -13,24 +13,21 @@ namespace BookingPluginForOffice2.Infrastructure
         public static string EncryptString(string plainText = "", string key = CryptographyHelper.Key, string iV = CryptographyHelper.IV, bool fipsCompliant = CryptographyHelper.FIPSCompliant)
         {
             if (string.IsNullOrEmpty(plainText))
-                return null;;
+                return null;
 
-            string plaintext = plainText.ToString();
-
-            byte[] Key = Convert.FromBase64String(key);
-            byte[] IV = Convert.FromBase64String(iV);
+            byte[] keyBytes = Convert.FromBase64String(key);
+            byte[] ivBytes = Convert.FromBase64String(iV);
             
-            return Convert.ToBase64String(EncryptStringToBytes_Aes(plaintext, Key, IV, fipsCompliant));
+            return Convert.ToBase64String(EncryptStringToBytes_Aes(plainText, keyBytes, ivBytes, fipsCompliant));
         }
 
         public static string DecryptString(string encryptedText = "", string key = CryptographyHelper.Key, string iV = CryptographyHelper.IV, bool fipsCompliant = CryptographyHelper.FIPSCompliant)
         {
             if (string.IsNullOrEmpty(encryptedText))
-                return null;;
+                return null;
 
-            string plaintext = encryptedText.ToString();
-            byte[] Key = Convert.FromBase64String(key);
-            byte[] IV = Convert.FromBase64String(iV);
+            byte[] keyBytes = Convert.FromBase64String(key);
+            byte[] ivBytes = Convert.FromBase64String(iV);
 
             byte[] cipher = null;
 
@@ -38,7 +35,7 @@ namespace BookingPluginForOffice2.Infrastructure
             {
                 try
                 {
-                    cipher = Convert.FromBase64String(plaintext);
+                    cipher = Convert.FromBase64String(encryptedText);
                 }
                 catch (Exception)
                 {
@@ -48,7 +45,7 @@ namespace BookingPluginForOffice2.Infrastructure
 
             try
             {
-                return DecryptStringFromBytes_Aes(cipher, Key, IV, fipsCompliant);
+                return DecryptStringFromBytes_Aes(cipher, keyBytes, ivBytes, fipsCompliant);
             }
             catch (Exception)
             {
