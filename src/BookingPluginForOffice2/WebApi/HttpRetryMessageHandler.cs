@@ -12,8 +12,8 @@ namespace BookingPluginForOffice2.WebApi
     /// </summary>
     public sealed class HttpRetryMessageHandler : DelegatingHandler
     {
-        private const HttpStatusCode TooManyRequests = (HttpStatusCode)429;
-        private const HttpStatusCode NetworkConnectTimeout = (HttpStatusCode)599;
+        internal const HttpStatusCode TooManyRequests = (HttpStatusCode)429;
+        internal const HttpStatusCode NetworkConnectTimeout = (HttpStatusCode)599;
 
         public HttpRetryMessageHandler(HttpMessageHandler handler) : base(handler) { }
 
@@ -83,8 +83,6 @@ namespace BookingPluginForOffice2.WebApi
 
                 // Passing the caller's token lets cancellation end the wait between attempts.
                 await Task.Delay(delayToUse, cancellationToken).ConfigureAwait(false);
-
-                result = null;
 
                 defaultDelay *= 2;
             }

@@ -23,7 +23,7 @@ namespace BookingPluginForOffice2.WebApi
         private const HttpStatusCode NetworkConnectTimeout = (HttpStatusCode)599;
 
         protected static readonly ILog Logger = LogManager.GetLogger(typeof(WebApiClient));
-        private readonly HttpClient _webApiClient;
+        private readonly HttpClient _httpClient;
 
         /// <summary>
         /// Up to 3 retries after the first try, waiting 2^attempt seconds: 2 s, 4 s, 8 s, about 14
@@ -66,7 +66,7 @@ namespace BookingPluginForOffice2.WebApi
             // Joined as "user:password"; a colon inside the user name would shift the split on the
             // server side.
             var auth = string.Format("{0}:{1}", userName, password);
-            _webApiClient = CreateClient(webApiUri, "api", auth, isProxyNeeded, isTimeoutEnabled, timeoutValue);
+            _httpClient = CreateClient(webApiUri, "api", auth, isProxyNeeded, isTimeoutEnabled, timeoutValue);
 
         }
 
@@ -74,7 +74,7 @@ namespace BookingPluginForOffice2.WebApi
         {
             // The hash is sent as the whole Basic credential, with the "Client" header set to
             // "windows" instead of "api".
-            _webApiClient = CreateClient(webApiUri, "windows", userHash, isProxyNeeded, isTimeoutEnabled, timeoutValue);
+            _httpClient = CreateClient(webApiUri, "windows", userHash, isProxyNeeded, isTimeoutEnabled, timeoutValue);
         }
 
         public string WebApiControllerUrl { get; set; }
@@ -137,7 +137,7 @@ namespace BookingPluginForOffice2.WebApi
             // handle, so exceptions may escape without retry; the final transient response is
             // returned when retries run out.
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.PostAsJsonAsync(url, inputObject, cts.Token).Result);
+                 _retryPolicy.Execute(() => _httpClient.PostAsJsonAsync(url, inputObject, cts.Token).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -154,7 +154,7 @@ namespace BookingPluginForOffice2.WebApi
             url = WebApiControllerUrl + url;
 
             // No cancellation token is passed; only HttpClient.Timeout limits each attempt.
-            return  _asyncRetryPolicy.ExecuteAsync(() => _webApiClient.PostAsJsonAsync(url, inputObject)); 
+            return  _asyncRetryPolicy.ExecuteAsync(() => _httpClient.PostAsJsonAsync(url, inputObject)); 
 
         }
 
@@ -163,7 +163,7 @@ namespace BookingPluginForOffice2.WebApi
             url = WebApiControllerUrl + url;
 
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.PostAsJsonAsync(url, inputObject).Result);
+                 _retryPolicy.Execute(() => _httpClient.PostAsJsonAsync(url, inputObject).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -178,7 +178,7 @@ namespace BookingPluginForOffice2.WebApi
             url = WebApiControllerUrl + url;
 
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.PutAsJsonAsync(url, inputObject).Result);
+                 _retryPolicy.Execute(() => _httpClient.PutAsJsonAsync(url, inputObject).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -193,7 +193,7 @@ namespace BookingPluginForOffice2.WebApi
             url = WebApiControllerUrl + url;
 
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.PutAsJsonAsync(url, inputObject).Result);
+                 _retryPolicy.Execute(() => _httpClient.PutAsJsonAsync(url, inputObject).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -209,7 +209,7 @@ namespace BookingPluginForOffice2.WebApi
 
             // url serves as a format string, so literal braces in the path must be doubled.
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.GetAsync(string.Format(url, args)).Result);
+                 _retryPolicy.Execute(() => _httpClient.GetAsync(string.Format(url, args)).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -224,7 +224,7 @@ namespace BookingPluginForOffice2.WebApi
             url = WebApiControllerUrl + url;
 
             HttpResponseMessage messageResponse =
-                 _retryPolicy.Execute(() => _webApiClient.DeleteAsync(string.Format(url, args)).Result);
+                 _retryPolicy.Execute(() => _httpClient.DeleteAsync(string.Format(url, args)).Result);
 
             if (messageResponse.IsSuccessStatusCode)
             {
@@ -238,7 +238,7 @@ namespace BookingPluginForOffice2.WebApi
         {
             url = WebApiControllerUrl + url;
 
-            return _asyncRetryPolicy.ExecuteAsync(() => _webApiClient.DeleteAsync(string.Format(url, args)));
+            return _asyncRetryPolicy.ExecuteAsync(() => _httpClient.DeleteAsync(string.Format(url, args)));
         }
 
         [Obsolete]
@@ -279,17 +279,17 @@ namespace BookingPluginForOffice2.WebApi
         /// Must stay in step with HttpRetryMessageHandler.IsTransient so that both retry paths
         /// treat the same codes.
         /// </summary>
-        private static bool IsTransient(HttpResponseMessage y) =>
-                    y.StatusCode == HttpStatusCode.RequestTimeout
-                    || y.StatusCode == HttpStatusCode.BadGateway
-                    || y.StatusCode == TooManyRequests
-                    || y.StatusCode == HttpStatusCode.ServiceUnavailable
-                    || y.StatusCode == HttpStatusCode.GatewayTimeout
-                    || y.StatusCode == NetworkConnectTimeout;
+        private static bool IsTransient(HttpResponseMessage response) =>
+                    response.StatusCode == HttpStatusCode.RequestTimeout
+                    || response.StatusCode == HttpStatusCode.BadGateway
+                    || response.StatusCode == TooManyRequests
+                    || response.StatusCode == HttpStatusCode.ServiceUnavailable
+                    || response.StatusCode == HttpStatusCode.GatewayTimeout
+                    || response.StatusCode == NetworkConnectTimeout;
 
         public void Dispose()
         {
-            _webApiClient?.Dispose();
+            _httpClient?.Dispose();
         }
     }
 }

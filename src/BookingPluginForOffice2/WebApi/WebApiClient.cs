@@ -21,13 +21,12 @@ namespace BookingPluginForOffice2.WebApi
         /// Caps the wait a server asks for, so one Retry-After cannot stall the add-in.
         /// </summary>
         private static readonly TimeSpan MaxRetryAfterDelay = TimeSpan.FromSeconds(30);
-        private static readonly Task CompletedTask = Task.FromResult(true);
         /// <summary>
         /// Retries after the first attempt, so a call makes at most 4 attempts.
         /// </summary>
         private const int RetryCount = 3;
 
-        private readonly HttpClient _webApiClient;
+        private readonly HttpClient _httpClient;
         private readonly bool _ownsClient;
 
         protected static readonly log4net.ILog Logger = log4net.LogManager.GetLogger(typeof(WebApiClient));
@@ -51,7 +50,7 @@ namespace BookingPluginForOffice2.WebApi
             bool isProxyNeeded, bool isTimeoutEnabled, int timeoutValue)
         {
             // Callers with the same server, user name, password and settings share one HttpClient.
-            _webApiClient = HttpClientPool.GetOrCreate(webApiUri, "api",
+            _httpClient = HttpClientPool.GetOrCreate(webApiUri, "api",
                 string.Format("{0}:{1}", userName, password),
                 isProxyNeeded, isTimeoutEnabled, timeoutValue);
         }
@@ -60,7 +59,7 @@ namespace BookingPluginForOffice2.WebApi
             bool isProxyNeeded, bool isTimeoutEnabled, int timeoutValue)
         {
             // The hash is sent as the Basic credential.
-            _webApiClient = HttpClientPool.GetOrCreate(webApiUri, "windows", userHash,
+            _httpClient = HttpClientPool.GetOrCreate(webApiUri, "windows", userHash,
                 isProxyNeeded, isTimeoutEnabled, timeoutValue);
         }
 
@@ -69,7 +68,7 @@ namespace BookingPluginForOffice2.WebApi
         {
             // This constructor disposes the handler along with the client. It sets no auth or
             // Client header and no timeout.
-            _webApiClient = new HttpClient(messageHandler) { BaseAddress = new Uri(webApiUri) };
+            _httpClient = new HttpClient(messageHandler) { BaseAddress = new Uri(webApiUri) };
             _ownsClient = true;
         }
 
@@ -83,7 +82,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url);
 
             return SendAndReadAsync(
-                ct => _webApiClient.PostAsJsonAsync(requestUrl, inputObject, ct),
+                ct => _httpClient.PostAsJsonAsync(requestUrl, inputObject, ct),
                 cancellationToken);
         }
 
@@ -92,7 +91,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url);
 
             return SendAndReadAsync<T>(
-                ct => _webApiClient.PostAsJsonAsync(requestUrl, inputObject, ct),
+                ct => _httpClient.PostAsJsonAsync(requestUrl, inputObject, ct),
                 cancellationToken);
         }
 
@@ -102,7 +101,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url);
 
             return SendAndReadAsync(
-                ct => _webApiClient.PutAsJsonAsync(requestUrl, inputObject, ct),
+                ct => _httpClient.PutAsJsonAsync(requestUrl, inputObject, ct),
                 cancellationToken);
         }
 
@@ -112,7 +111,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url);
 
             return SendAndReadAsync<T>(
-                ct => _webApiClient.PutAsJsonAsync(requestUrl, inputObject, ct),
+                ct => _httpClient.PutAsJsonAsync(requestUrl, inputObject, ct),
                 cancellationToken);
         }
 
@@ -123,7 +122,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url, args);
 
             return SendAndReadAsync<T>(
-                ct => _webApiClient.GetAsync(requestUrl, ct),
+                ct => _httpClient.GetAsync(requestUrl, ct),
                 cancellationToken);
         }
 
@@ -134,7 +133,7 @@ namespace BookingPluginForOffice2.WebApi
             string requestUrl = BuildUrl(url, args);
 
             return SendAndReadAsync(
-                ct => _webApiClient.DeleteAsync(requestUrl, ct),
+                ct => _httpClient.DeleteAsync(requestUrl, ct),
                 cancellationToken);
         }
 
@@ -142,7 +141,7 @@ namespace BookingPluginForOffice2.WebApi
         {
             // Pooled clients live for the whole session.
             if (_ownsClient)
-                _webApiClient?.Dispose();
+                _httpClient?.Dispose();
         }
 
         /// <summary>
@@ -257,22 +256,22 @@ namespace BookingPluginForOffice2.WebApi
             outcome.Result?.Dispose();
 
             // The callback must return a Task, and one finished task is reused for every retry.
-            return CompletedTask;
+            return Task.CompletedTask;
         }
 
         private static string DescribeOutcome(DelegateResult<HttpResponseMessage> outcome)
             => outcome.Exception != null ? outcome.Exception.Message : $"HTTP {(int)outcome.Result.StatusCode}";
 
         /// <summary>
-        /// 500 is not retried. 429 and 599 are cast from numbers because the enum has no member for
-        /// them.
+        /// 500 is not retried. 429 and 599 have no member in the enum, so their names come from
+        /// HttpRetryMessageHandler.
         /// </summary>
         private static bool IsTransient(HttpResponseMessage response)
             => response.StatusCode == HttpStatusCode.RequestTimeout ||
                response.StatusCode == HttpStatusCode.BadGateway ||
-               response.StatusCode == (HttpStatusCode)429 ||
+               response.StatusCode == HttpRetryMessageHandler.TooManyRequests ||
                response.StatusCode == HttpStatusCode.ServiceUnavailable ||
                response.StatusCode == HttpStatusCode.GatewayTimeout ||
-               response.StatusCode == (HttpStatusCode)599;
+               response.StatusCode == HttpRetryMessageHandler.NetworkConnectTimeout;
     }
 }
