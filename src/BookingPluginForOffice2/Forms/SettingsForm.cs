@@ -195,7 +195,7 @@ namespace BookingPluginForOffice2.Forms
         }
 
         private static bool? FromCheckState(CheckState state)
-            => state == CheckState.Indeterminate ? (bool?)null : state == CheckState.Checked;
+            => state == CheckState.Indeterminate ? null : state == CheckState.Checked;
 
         private static CheckState ToCheckState(bool? value)
             => value == null ? CheckState.Indeterminate : value.Value ? CheckState.Checked : CheckState.Unchecked;

@@ -97,7 +97,6 @@ namespace BookingPluginForOffice2.Models {
         /// </summary>
         public bool Equals(EmailRecipientList? other) {
             if (other is null) return false;
-            if (this is null) return false;
             return GetEmails() == other.GetEmails();
         }
     }

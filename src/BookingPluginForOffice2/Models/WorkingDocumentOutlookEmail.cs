@@ -1,5 +1,4 @@
 #nullable enable
-using BookingPluginForOffice2.Enums;
 using System;
 
 namespace BookingPluginForOffice2.Models {
@@ -177,7 +176,7 @@ namespace BookingPluginForOffice2.Models {
             // Guards against a negative duration when the session started after the capped idle
             // point.
             if (potentialIdleStart > _currentSessionStart) {
-                var finalSessionDuration = (DateTime)potentialIdleStart - (DateTime)_currentSessionStart;
+                var finalSessionDuration = potentialIdleStart - (DateTime)_currentSessionStart;
                 _totalWorkingTime += finalSessionDuration;
             }
 
@@ -262,26 +261,24 @@ namespace BookingPluginForOffice2.Models {
         /// any idle period at the new time, so the idle span ends when activity resumes.
         /// </summary>
         private void SetLastModificationTime(DateTime value) {
-            var newTime = value;
-
             if (_lastModificationTime == DateTime.MinValue) {
-                _lastModificationTime = newTime;
+                _lastModificationTime = value;
                 if (IsFocused) {
-                    _currentSessionStart = newTime;
+                    _currentSessionStart = value;
                 }
                 return;
             }
 
             if (_idleStartTime != null) {
-                _totalIdleTime += newTime - (DateTime)_idleStartTime;
+                _totalIdleTime += value - (DateTime)_idleStartTime;
                 _idleStartTime = null;
             }
 
             if (IsFocused && _currentSessionStart == null) {
-                _currentSessionStart = newTime;
+                _currentSessionStart = value;
             }
 
-            _lastModificationTime = newTime;
+            _lastModificationTime = value;
         }
     }
 }

@@ -30,15 +30,15 @@ namespace BookingPluginForOffice2.Services
         {
             if (_isExtendedLoggingEnabled)
             {
-                var formatedMessage = message.ToString();
+                var formattedMessage = message.ToString();
 
                 if (targetLogger == null)
                 {
-                    LogBasedOnLevel(formatedMessage, level, _defaultLogger);
+                    LogBasedOnLevel(formattedMessage, level, _defaultLogger);
                 }
                 else
                 {
-                    LogBasedOnLevel(formatedMessage, level, targetLogger);
+                    LogBasedOnLevel(formattedMessage, level, targetLogger);
                 }
             }
         }
