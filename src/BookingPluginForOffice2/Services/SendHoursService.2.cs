@@ -218,18 +218,17 @@ namespace BookingPluginForOffice2.Services
                 // sent again.
                 if (_sendingHistory.Count > 60)
                 {
-                    PostModel dummy;
-                    _sendingHistory.TryDequeue(out dummy);
+                    _sendingHistory.TryDequeue(out _);
                 }
 
                 var webApiClient = CreateClient(userSettings);
 
-                // We use stopwatch so that we can measure how long it takes to send it to the API
-                var stopWatch = DateTime.Now;
+                // The start time lets the task measure how long it takes to send it to the API
+                var startTime = DateTime.Now;
                 var postTask = webApiClient.PostAsync("helpers/", postModel);
                 // DisposeAfter links the client's lifetime to the post task, because the client is
                 // not disposed in this method.
-                var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(postTask), stopWatch);
+                var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(postTask), startTime);
 
                 _taskQueue.AddTask(sendingTask);
             }
@@ -253,10 +252,10 @@ namespace BookingPluginForOffice2.Services
                 return;
             }
             var webApiClient = CreateClient(userSettings);
-            var stopWatch = DateTime.Now;
+            var startTime = DateTime.Now;
             // externalId is inserted into the query string as it is.
             var deleteTask = webApiClient.DeleteAsync($"helpersbyexternalid?id={externalId}");
-            var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(deleteTask), stopWatch);
+            var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(deleteTask), startTime);
             sendingTask.OnFailure += (object o, FailureEventArgs e) => onFailureAction(e.ErrorMessage);
             sendingTask.OnSuccess += (object o, SuccessEventArgs e) => onSuccessAction(e.SendingTimeInSeconds);
 
@@ -299,12 +298,12 @@ namespace BookingPluginForOffice2.Services
                 if (userSettings == null || !userSettings.IsAddInEnabled) return;
 
                 var webApiClient = CreateClient(userSettings);
-                // We use stopwatch so that we can measure how long it takes to send it to the API
-                var stopWatch = System.DateTime.Now;
+                // The start time lets the task measure how long it takes to send it to the API
+                var startTime = DateTime.Now;
                 var postTask = webApiClient.PostAsync("HelpersSync/", serviceModel);
 
                 // send it in background
-                var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(postTask), stopWatch);
+                var sendingTask = new SendToApiTask(webApiClient.DisposeAfter(postTask), startTime);
                 _taskQueue.AddTask(sendingTask);
 
             }
